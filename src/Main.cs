@@ -151,7 +151,6 @@ namespace Executions
                 // if player is armed then get closest ped in radius and begin execution
                 if (Function.Call<bool>(Hash.IS_PED_ARMED, Game.Player.Character, 4))
                 {
-                    // The radius argument is not used inside; the search always uses 4 m.
                     victim = Utilities.GetClosestAlivePed(4.0f);
                     if (victim != null && !victim.IsInVehicle() && victim.IsHuman)
                     {

@@ -15,15 +15,15 @@ namespace Executions
         /// <returns></returns>
         public static Ped GetClosestAlivePed(float radius)
         {
-            // Returns the first living ped in the list, which is not always the nearest.
-            foreach (Ped ped in World.GetNearbyPeds(Game.Player.Character, 4.0f))
+            Ped closest = null;
+            foreach (Ped ped in World.GetNearbyPeds(Game.Player.Character, radius))
             {
-                if (ped != null && ped.Exists() && ped.IsAlive)
+                if (ped != null && ped.Exists() && ped.IsAlive && (closest == null || Vector3.Distance(ped.Position, Game.Player.Character.Position) < Vector3.Distance(closest.Position, Game.Player.Character.Position)))
                 {
-                    return ped;
+                    closest = ped;
                 }
             }
-            return null;
+            return closest;
         }
         #endregion Functions
 

@@ -106,6 +106,19 @@ namespace Executions.Tests
             Assert.Null(ped.Clip);
             Assert.Equal(reason == "too far" ? 4.5f : 3f, ped.Position.Y);
         }
+
+        [Fact]
+        public void HotkeyHoldsUpTheNearestLivingPed()
+        {
+            Ped farther = Host.PlacePed(new Vector3(0f, 3.5f, 0f));
+            Ped nearer = Host.PlacePed(new Vector3(-1f, 1f, 0f));
+
+            Assert.Null(Utilities.GetClosestAlivePed(1f));
+            Host.KeyDown(Keys.J);
+
+            Assert.Equal(1, nearer.Health);
+            Assert.Equal(200, farther.Health);
+        }
         #endregion
 
         #region While running
