@@ -1,7 +1,6 @@
 // Stand-in for the game's script host (v2 API): natives, answered from the stand-in's small world
 // and logged with their arguments.
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using GTA.Math;
 
@@ -38,8 +37,6 @@ namespace GTA.Native
         public static implicit operator InputArgument(float value) => new InputArgument(value);
         public static implicit operator InputArgument(string value) => new InputArgument(value);
         public static implicit operator InputArgument(Ped value) => new InputArgument(value);
-
-        public override string ToString() => Value is string ? "\"" + Value + "\"" : System.Convert.ToString(Value, CultureInfo.InvariantCulture);
     }
 
     public static class Function
@@ -59,8 +56,8 @@ namespace GTA.Native
         #region World
         static object Invoke(Hash hash, InputArgument[] arguments)
         {
-            Host.Log.Add(hash + "(" + string.Join(", ", (object[])arguments) + ")");
             object[] a = arguments.Select(x => x.Value).ToArray();
+            Host.Record(hash.ToString(), a);
             Ped ped = a.Length > 0 ? a[0] as Ped : null;
             switch (hash)
             {

@@ -107,6 +107,14 @@ namespace GTA
             return ped;
         }
 
+        /// <summary>
+        /// Logs a call as name(arguments), strings in quotes.
+        /// </summary>
+        internal static void Record(string name, params object[] arguments)
+        {
+            Log.Add(name + "(" + string.Join(", ", arguments.Select(a => a is string ? "\"" + a + "\"" : Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
+        }
+
         internal static void KeyDown(Keys key) => Scripts.ForEach(s => s.RaiseKeyDown(key));
 
         /// <summary>

@@ -57,7 +57,7 @@ namespace GTA
 
         public static void DisableControlThisFrame(int index, Control control)
         {
-            Host.Log.Add($"DisableControlThisFrame({index}, {control})");
+            Host.Record(nameof(DisableControlThisFrame), index, control);
         }
 
         public static bool IsControlJustPressed(int index, Control control) => Pressed.Contains(control);
@@ -239,7 +239,7 @@ namespace GTA
 
         public void CallFunction(string function, params object[] arguments)
         {
-            Host.Log.Add($"{id}.{function}({string.Join(", ", arguments.Select(a => a is string ? "\"" + a + "\"" : a))})");
+            Host.Record(id + "." + function, arguments);
         }
     }
     #endregion
