@@ -42,6 +42,15 @@ namespace Executions
             // performing execution
             if (isPerformingExecution)
             {
+                // Ends the hold-up when the player dies or the victim dies or is gone some other
+                // way, so the HUD and the gameplay camera come back.
+                if (!Game.Player.Character.IsAlive || !victim.Exists() || !victim.IsAlive)
+                {
+                    DisposeExecutionCamera();
+                    isPerformingExecution = false;
+                    return;
+                }
+
                 // The camera-switch control is claimed for our own angle cycling, so the game's
                 // own view change is suppressed each frame.
                 Game.DisableControlThisFrame(0, GTA.Control.NextCamera);
