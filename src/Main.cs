@@ -100,9 +100,9 @@ namespace Executions
                     // Next's upper bound is exclusive: 0..1 for the insult, 0..3 for the reply,
                     // matching the switch cases.
                     int insultPersonalLevel = rand.Next(0, 2);
-                    int winPersonalLevel = rand.Next(0, 4);
+                    int replyPersonalLevel = rand.Next(0, 4);
                     string insultString = "";
-                    string winString = "";
+                    string replyString = "";
 
                     switch (insultPersonalLevel)
                     {
@@ -110,16 +110,16 @@ namespace Executions
                         case 1: insultString = "GENERIC_INSULT_HIGH"; break;
                     }
 
-                    switch (winPersonalLevel)
+                    switch (replyPersonalLevel)
                     {
-                        case 0: winString = "GENERIC_FRIGHTENED_MED"; break;
-                        case 1: winString = "GENERIC_FRIGHTENED_HIGH"; break;
-                        case 2: winString = "GENERIC_SHOCKED_MED"; break;
-                        case 3: winString = "GENERIC_SHOCKED_HIGH"; break;
+                        case 0: replyString = "GENERIC_FRIGHTENED_MED"; break;
+                        case 1: replyString = "GENERIC_FRIGHTENED_HIGH"; break;
+                        case 2: replyString = "GENERIC_SHOCKED_MED"; break;
+                        case 3: replyString = "GENERIC_SHOCKED_HIGH"; break;
                     }
 
                     // Ignored while a previous exchange is still waiting on its reply.
-                    Conversate.Start(Game.Player.Character, victim, insultString, winString);
+                    Conversate.Start(Game.Player.Character, victim, insultString, replyString);
                     // 1..4, so cash drops on roughly one taunt in four, half a metre behind the
                     // victim, worth 1 to 1000.
                     int giveMoneyValue = rand.Next(1, 5);
